@@ -198,12 +198,11 @@ namespace KooFind
                 // count is invalid.
                 if (koo2.Length % 2 == 1) { throw new Exception(); }
                 east = double.Parse(koo2.Substring(0, (koo2.Length / 2)));
-                // Short precision is scaled up to metres within the 100 km square, e.g. "123"
-                // becomes 12300. The value zero never reaches 10000, so this loop does not end for
-                // an all-zero half.
-                while (east < 10000) { east *= 10; }
+                // Short precision is scaled up to metres within the 100 km square by the number of
+                // digits per half, e.g. "123" becomes 12300 and "01234" stays 1234.
+                east *= Math.Pow(10, 5 - koo2.Length / 2);
                 north = double.Parse(koo2.Substring(koo2.Length / 2));
-                while (north < 10000) { north *= 10; }
+                north *= Math.Pow(10, 5 - koo2.Length / 2);
 
                 if (Char.IsDigit(koo1[0]))
                 {

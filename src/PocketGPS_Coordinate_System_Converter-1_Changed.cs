@@ -288,17 +288,17 @@ namespace KooFind
                             ziel.Projektion = Proj.UTM;
                             break;
                         // MGRS output is produced as UTM without Override, and the result is
-                        // tagged Proj.UTM.
+                        // tagged Proj.MGRS.
                         case Proj.MGRS:
                             utmr = new UTM();
                             BER_OK = gzr.nachLatLon(luw, out luw);
                             BER_OK = utmr.vonLatLon(quellell, luw, out luw);
-                            ziel.Projektion = Proj.UTM;
+                            ziel.Projektion = Proj.MGRS;
                             break;
                         case Proj.Geodaetisch:
                         case Proj.GEOREF:
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            ziel.Projektion = Proj.Geodaetisch;
+                            ziel.Projektion = zielproj;
                             break;
                         // The shifted XYZ is returned unchanged, so gzr is not used for this case.
                         case Proj.Geozentrisch:

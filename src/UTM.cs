@@ -184,7 +184,7 @@ namespace KooFind
                                 Col = (int)(Calc_East / 100000) + 16;
                                 break;
                         }
-                        Col = Col % 24 - 1;
+                        Col = (Col - 1) % 24;
 
                         // Row letters repeat every 20; even zones start 5 letters later than odd
                         // ones.
@@ -192,7 +192,7 @@ namespace KooFind
                             Row = (int)(Calc_North / 100000.0) % 20 + 1;
                         else
                             Row = (int)(Calc_North / 100000.0) % 20 + 6;
-                        Row = Row % 20 - 1;
+                        Row = (Row - 1) % 20;
                         Source = alphabet.Substring(Col, 1) + alphabet.Substring(Row, 1);
                         eastnort.Zone += (" " + Source);
                     }
