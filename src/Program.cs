@@ -9,7 +9,7 @@ namespace KooFind
         static void Main()
         {
             Application.EnableVisualStyles();
-            Application.Run(new Form());
+            Application.Run(new Hauptfenster());
         }
     }
 }

@@ -21,10 +21,10 @@ namespace KooFind
         /// </summary>
         static Settings()
         {
-            // CodeBase is a URI form of the assembly location, so the directory taken from it is
-            // used as the settings folder.
-            m_settingsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            m_settingsPath += @"\Settings.xml";
+            // The folder of the program file is the settings folder; Location is a plain path,
+            // and Path.Combine puts the separator of the running system between.
+            m_settingsPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            m_settingsPath = Path.Combine(m_settingsPath, "Settings.xml");
             try
             {
                 XmlDocument doc = new XmlDocument();

@@ -1,0 +1,155 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace KooFind
+{
+    /// <summary>
+    /// Main window: a typed source coordinate is read by Parser, converted by Rechnen.Umrech and
+    /// printed in the target datum, projection and unit. Controls are laid out in code.
+    /// </summary>
+    public class Hauptfenster : Form
+    {
+        private ComboBox quelleDatum, quelleProj, quelleEinheit;
+        private ComboBox zielDatum, zielProj, zielEinheit;
+        private TextBox quelle1, quelle2, quelle3;
+        private TextBox ziel1, ziel2, ziel3;
+        private CheckBox zielOverride;
+
+        public Hauptfenster()
+        {
+            Text = "KooFind";
+            ClientSize = new Size(520, 275);
+
+            GroupBox quelle = Gruppe("Quelle", 10);
+            quelleDatum = Liste(quelle, "quelleDatum", 20, DatumNamen());
+            quelleProj = Liste(quelle, "quelleProj", 50, ProjNamen());
+            quelleEinheit = Liste(quelle, "quelleEinheit", 80, Enum.GetNames(typeof(Einheit)));
+            quelle1 = Feld(quelle, "quelle1", 110, false);
+            quelle2 = Feld(quelle, "quelle2", 140, false);
+            quelle3 = Feld(quelle, "quelle3", 170, false);
+            quelle3.Text = "0";
+            quelleDatum.SelectedIndex = 0;
+            quelleProj.SelectedIndex = (int)Proj.Geodaetisch - 1;
+            quelleEinheit.SelectedIndex = (int)Einheit.Grad;
+
+            GroupBox ziel = Gruppe("Ziel", 265);
+            zielDatum = Liste(ziel, "zielDatum", 20, DatumNamen());
+            zielProj = Liste(ziel, "zielProj", 50, ProjNamen());
+            zielEinheit = Liste(ziel, "zielEinheit", 80, Enum.GetNames(typeof(Einheit)));
+            ziel1 = Feld(ziel, "ziel1", 110, true);
+            ziel2 = Feld(ziel, "ziel2", 140, true);
+            ziel3 = Feld(ziel, "ziel3", 170, true);
+            zielOverride = new CheckBox();
+            zielOverride.Name = "zielOverride";
+            zielOverride.Text = "Override";
+            zielOverride.Location = new Point(10, 198);
+            ziel.Controls.Add(zielOverride);
+            // The saved target is shown first; only a change made afterwards is saved.
+            zielDatum.SelectedIndex = Settings.Datum == -1 ? zielDatum.Items.Count - 1 : Settings.Datum;
+            zielProj.SelectedIndex = Settings.Projektion - 1;
+            zielEinheit.SelectedIndex = (int)Einheit.Meter;
+            zielDatum.SelectedIndexChanged += delegate
+            {
+                Settings.Datum = DatumVon(zielDatum);
+                Settings.Update();
+            };
+            zielProj.SelectedIndexChanged += delegate
+            {
+                Settings.Projektion = zielProj.SelectedIndex + 1;
+                Settings.Update();
+            };
+
+            Knopf("Umrechnen", 10, 240, new EventHandler(Umrechnen_Click));
+        }
+
+        /// <summary>
+        /// Datum numbers as Umrech reads them: the datums, then the bare ellipsoids, then -1 for
+        /// DHDN picked from the latitude.
+        /// </summary>
+        private static string[] DatumNamen()
+        {
+            string[] namen = new string[par.Datum.Bezeichnung.Length + par.Ellipsoid.Bezeichnung.Length + 1];
+            par.Datum.Bezeichnung.CopyTo(namen, 0);
+            par.Ellipsoid.Bezeichnung.CopyTo(namen, par.Datum.Bezeichnung.Length);
+            namen[namen.Length - 1] = "DHDN(automatisch)";
+            return namen;
+        }
+
+        private static int DatumVon(ComboBox liste)
+        {
+            return liste.SelectedIndex == liste.Items.Count - 1 ? -1 : liste.SelectedIndex;
+        }
+
+        /// <summary>
+        /// Every projection but keine, so the list index is the Proj value less one.
+        /// </summary>
+        private static string[] ProjNamen()
+        {
+            string[] namen = Enum.GetNames(typeof(Proj));
+            string[] ohneKeine = new string[namen.Length - 1];
+            Array.Copy(namen, 1, ohneKeine, 0, ohneKeine.Length);
+            return ohneKeine;
+        }
+
+        private void Umrechnen_Click(object sender, EventArgs e)
+        {
+            Parser parser = new Parser();
+            koordinate ergebnis = new Rechnen().Umrech(QuellKoordinate(), DatumVon(zielDatum), (Proj)(zielProj.SelectedIndex + 1), zielOverride.Checked);
+            string[] texte = parser.ToKooString(ergebnis, (Einheit)zielEinheit.SelectedIndex, 2);
+            ziel1.Text = texte[0];
+            ziel2.Text = texte[1];
+            ziel3.Text = texte[2];
+        }
+
+        private koordinate QuellKoordinate()
+        {
+            return new Parser().KooParse(DatumVon(quelleDatum), (Proj)(quelleProj.SelectedIndex + 1), (Einheit)quelleEinheit.SelectedIndex, quelle1.Text, quelle2.Text, quelle3.Text);
+        }
+
+        private GroupBox Gruppe(string titel, int links)
+        {
+            GroupBox gruppe = new GroupBox();
+            gruppe.Text = titel;
+            gruppe.Location = new Point(links, 5);
+            gruppe.Size = new Size(245, 225);
+            Controls.Add(gruppe);
+            return gruppe;
+        }
+
+        private ComboBox Liste(GroupBox gruppe, string name, int oben, string[] eintraege)
+        {
+            ComboBox liste = new ComboBox();
+            liste.Name = name;
+            liste.DropDownStyle = ComboBoxStyle.DropDownList;
+            liste.Items.AddRange(eintraege);
+            liste.Location = new Point(10, oben);
+            liste.Width = 225;
+            gruppe.Controls.Add(liste);
+            return liste;
+        }
+
+        private TextBox Feld(GroupBox gruppe, string name, int oben, bool nurLesen)
+        {
+            TextBox feld = new TextBox();
+            feld.Name = name;
+            feld.ReadOnly = nurLesen;
+            feld.Location = new Point(10, oben);
+            feld.Width = 225;
+            gruppe.Controls.Add(feld);
+            return feld;
+        }
+
+        private Button Knopf(string text, int links, int oben, EventHandler klick)
+        {
+            Button knopf = new Button();
+            knopf.Name = text;
+            knopf.Text = text;
+            knopf.Location = new Point(links, oben);
+            knopf.Width = 90;
+            knopf.Click += klick;
+            Controls.Add(knopf);
+            return knopf;
+        }
+    }
+}
