@@ -61,6 +61,8 @@ namespace KooFind
             };
 
             Knopf("Umrechnen", 10, 240, new EventHandler(Umrechnen_Click));
+            Knopf("Kopieren", 110, 240, new EventHandler(Kopieren_Click));
+            Knopf("Einfügen", 210, 240, new EventHandler(Einfuegen_Click));
         }
 
         /// <summary>
@@ -100,6 +102,28 @@ namespace KooFind
             ziel1.Text = texte[0];
             ziel2.Text = texte[1];
             ziel3.Text = texte[2];
+        }
+
+        /// <summary>
+        /// The three target texts go on one line, separated by tabs.
+        /// </summary>
+        private void Kopieren_Click(object sender, EventArgs e)
+        {
+            Zwischenablage.SetData(ziel1.Text + "\t" + ziel2.Text + "\t" + ziel3.Text);
+        }
+
+        /// <summary>
+        /// The tab-separated parts fill the source boxes in order; an empty clipboard leaves them.
+        /// </summary>
+        private void Einfuegen_Click(object sender, EventArgs e)
+        {
+            string text = Zwischenablage.GetData();
+            if (text == "")
+                return;
+            string[] teile = text.Split('\t');
+            TextBox[] felder = { quelle1, quelle2, quelle3 };
+            for (int i = 0; i < felder.Length && i < teile.Length; i++)
+                felder[i].Text = teile[i];
         }
 
         private koordinate QuellKoordinate()
