@@ -15,11 +15,13 @@ namespace KooFind
         private TextBox quelle1, quelle2, quelle3;
         private TextBox ziel1, ziel2, ziel3;
         private CheckBox zielOverride;
+        private ComboBox winkel;
+        private Label richtung;
 
         public Hauptfenster()
         {
             Text = "KooFind";
-            ClientSize = new Size(520, 275);
+            ClientSize = new Size(520, 330);
 
             GroupBox quelle = Gruppe("Quelle", 10);
             quelleDatum = Liste(quelle, "quelleDatum", 20, DatumNamen());
@@ -63,6 +65,27 @@ namespace KooFind
             Knopf("Umrechnen", 10, 240, new EventHandler(Umrechnen_Click));
             Knopf("Kopieren", 110, 240, new EventHandler(Kopieren_Click));
             Knopf("Einfügen", 210, 240, new EventHandler(Einfuegen_Click));
+
+            Knopf("Suchpunkt", 10, 270, new EventHandler(Suchpunkt_Click));
+            winkel = new ComboBox();
+            winkel.Name = "winkel";
+            winkel.DropDownStyle = ComboBoxStyle.DropDownList;
+            winkel.Items.AddRange(Enum.GetNames(typeof(Winkel)));
+            winkel.Location = new Point(110, 270);
+            winkel.Width = 90;
+            winkel.SelectedIndex = Settings.Winkel;
+            winkel.SelectedIndexChanged += delegate
+            {
+                Settings.Winkel = winkel.SelectedIndex;
+                Settings.Update();
+                ZeigeRichtung();
+            };
+            Controls.Add(winkel);
+            richtung = new Label();
+            richtung.Name = "richtung";
+            richtung.Location = new Point(10, 300);
+            richtung.Width = 500;
+            Controls.Add(richtung);
         }
 
         /// <summary>
@@ -102,6 +125,38 @@ namespace KooFind
             ziel1.Text = texte[0];
             ziel2.Text = texte[1];
             ziel3.Text = texte[2];
+            ZeigeRichtung();
+        }
+
+        /// <summary>
+        /// The source position, as ETRS89/WGS84 latitude and longitude in radians, becomes the
+        /// search point and is saved.
+        /// </summary>
+        private void Suchpunkt_Click(object sender, EventArgs e)
+        {
+            koordinate wgs = QuelleWgs84();
+            Settings.SuchB = wgs.N_B_H_X;
+            Settings.SuchL = wgs.E_L_R_Y;
+            Settings.Update();
+        }
+
+        /// <summary>
+        /// Direction in the chosen angle unit and distance from the source position to the search
+        /// point; no figures where they cannot be computed.
+        /// </summary>
+        private void ZeigeRichtung()
+        {
+            koordinate wgs = QuelleWgs84();
+            double riwi, entf;
+            richtung.Text = "Suchpunkt:";
+            if (new RiwiEntf(0, wgs.N_B_H_X, wgs.E_L_R_Y, Settings.SuchB, Settings.SuchL).Ergebniss(out riwi, out entf))
+                richtung.Text += " Richtung " + (riwi * par.von_rad[Settings.Winkel]).ToString("f4", Parser.nFEn) + " " + (Winkel)Settings.Winkel
+                    + ", Entfernung " + entf.ToString("f0", Parser.nFEn) + " m";
+        }
+
+        private koordinate QuelleWgs84()
+        {
+            return new Rechnen().Umrech(QuellKoordinate(), 0, Proj.Geodaetisch, false);
         }
 
         /// <summary>
