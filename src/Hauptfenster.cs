@@ -17,11 +17,13 @@ namespace KooFind
         private CheckBox zielOverride;
         private ComboBox winkel;
         private Label richtung;
+        private Label mittel;
+        private Ergebnisse erg;
 
         public Hauptfenster()
         {
             Text = "KooFind";
-            ClientSize = new Size(520, 330);
+            ClientSize = new Size(520, 385);
 
             GroupBox quelle = Gruppe("Quelle", 10);
             quelleDatum = Liste(quelle, "quelleDatum", 20, DatumNamen());
@@ -86,6 +88,18 @@ namespace KooFind
             richtung.Location = new Point(10, 300);
             richtung.Width = 500;
             Controls.Add(richtung);
+
+            Knopf("Mitteln", 10, 325, new EventHandler(Mitteln_Click));
+            Knopf("Neu", 110, 325, delegate
+            {
+                erg = new Ergebnisse();
+                mittel.Text = "";
+            });
+            mittel = new Label();
+            mittel.Name = "mittel";
+            mittel.Location = new Point(210, 320);
+            mittel.Size = new Size(300, 60);
+            Controls.Add(mittel);
         }
 
         /// <summary>
@@ -152,6 +166,23 @@ namespace KooFind
             if (new RiwiEntf(0, wgs.N_B_H_X, wgs.E_L_R_Y, Settings.SuchB, Settings.SuchL).Ergebniss(out riwi, out entf))
                 richtung.Text += " Richtung " + (riwi * par.von_rad[Settings.Winkel]).ToString("f4", Parser.nFEn) + " " + (Winkel)Settings.Winkel
                     + ", Entfernung " + entf.ToString("f0", Parser.nFEn) + " m";
+        }
+
+        /// <summary>
+        /// Adds the source position as one reading and shows the mean in the target datum,
+        /// projection and unit with its spread in metres.
+        /// </summary>
+        private void Mitteln_Click(object sender, EventArgs e)
+        {
+            koordinate wgs = QuelleWgs84();
+            if (double.IsNaN(wgs.E_L_R_Y) || double.IsNaN(wgs.N_B_H_X))
+                return;
+            erg = new Mitteln(wgs.E_L_R_Y, wgs.N_B_H_X, wgs.Hoehe_Z, DateTime.Now.TimeOfDay, erg).Ergebniss();
+            koordinate mitte = new koordinate(0, Proj.Geodaetisch, "", erg.L, erg.B, erg.h);
+            string[] texte = new Parser().ToKooString(new Rechnen().Umrech(mitte, DatumVon(zielDatum), (Proj)(zielProj.SelectedIndex + 1), zielOverride.Checked), (Einheit)zielEinheit.SelectedIndex, 2);
+            mittel.Text = erg.Messwerte.Count + " Messwerte: " + texte[0] + "  " + texte[1] + "  " + texte[2] + "\n"
+                + "s2d " + erg.s2d.ToString("f3", Parser.nFEn) + " m, s3d " + erg.s3d.ToString("f3", Parser.nFEn) + " m\n"
+                + "f50 " + erg.f50.ToString("f3", Parser.nFEn) + " m, f95 " + erg.f95.ToString("f3", Parser.nFEn) + " m";
         }
 
         private koordinate QuelleWgs84()

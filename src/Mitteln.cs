@@ -179,8 +179,8 @@ namespace KooFind
 						erg.maxl = l;
 						erg.maxi = i;
 					}
-					s2dg += l;
-					s3dg += Math.Sqrt(Math.Pow(l,2) + Math.Pow(((Messwerte)erg.Messwerte[i]).h-erg.h,2));
+					s2dg += Math.Pow(l,2);
+					s3dg += Math.Pow(l,2) + Math.Pow(((Messwerte)erg.Messwerte[i]).h-erg.h,2);
 				}
 				// Count is at least 2 here, because the first reading returns early.
 				erg.s2d = Math.Sqrt(s2dg/(erg.Messwerte.Count-1));
