@@ -133,9 +133,7 @@ namespace KooFind
 
         private void Umrechnen_Click(object sender, EventArgs e)
         {
-            Parser parser = new Parser();
-            koordinate ergebnis = new Rechnen().Umrech(QuellKoordinate(), DatumVon(zielDatum), (Proj)(zielProj.SelectedIndex + 1), zielOverride.Checked);
-            string[] texte = parser.ToKooString(ergebnis, (Einheit)zielEinheit.SelectedIndex, 2);
+            string[] texte = ZielTexte(QuellKoordinate());
             ziel1.Text = texte[0];
             ziel2.Text = texte[1];
             ziel3.Text = texte[2];
@@ -179,10 +177,19 @@ namespace KooFind
                 return;
             erg = new Mitteln(wgs.E_L_R_Y, wgs.N_B_H_X, wgs.Hoehe_Z, DateTime.Now.TimeOfDay, erg).Ergebniss();
             koordinate mitte = new koordinate(0, Proj.Geodaetisch, "", erg.L, erg.B, erg.h);
-            string[] texte = new Parser().ToKooString(new Rechnen().Umrech(mitte, DatumVon(zielDatum), (Proj)(zielProj.SelectedIndex + 1), zielOverride.Checked), (Einheit)zielEinheit.SelectedIndex, 2);
+            string[] texte = ZielTexte(mitte);
             mittel.Text = erg.Messwerte.Count + " Messwerte: " + texte[0] + "  " + texte[1] + "  " + texte[2] + "\n"
                 + "s2d " + erg.s2d.ToString("f3", Parser.nFEn) + " m, s3d " + erg.s3d.ToString("f3", Parser.nFEn) + " m\n"
                 + "f50 " + erg.f50.ToString("f3", Parser.nFEn) + " m, f95 " + erg.f95.ToString("f3", Parser.nFEn) + " m";
+        }
+
+        /// <summary>
+        /// A coordinate converted to the target datum and projection and printed in its unit.
+        /// </summary>
+        private string[] ZielTexte(koordinate quelle)
+        {
+            koordinate ergebnis = new Rechnen().Umrech(quelle, DatumVon(zielDatum), (Proj)(zielProj.SelectedIndex + 1), zielOverride.Checked);
+            return new Parser().ToKooString(ergebnis, (Einheit)zielEinheit.SelectedIndex, 2);
         }
 
         private koordinate QuelleWgs84()
@@ -250,7 +257,7 @@ namespace KooFind
             return feld;
         }
 
-        private Button Knopf(string text, int links, int oben, EventHandler klick)
+        private void Knopf(string text, int links, int oben, EventHandler klick)
         {
             Button knopf = new Button();
             knopf.Name = text;
@@ -259,7 +266,6 @@ namespace KooFind
             knopf.Width = 90;
             knopf.Click += klick;
             Controls.Add(knopf);
-            return knopf;
         }
     }
 }
