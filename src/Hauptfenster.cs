@@ -26,9 +26,9 @@ namespace KooFind
             ClientSize = new Size(520, 385);
 
             GroupBox quelle = Gruppe("Quelle", 10);
-            quelleDatum = Liste(quelle, "quelleDatum", 20, DatumNamen());
-            quelleProj = Liste(quelle, "quelleProj", 50, ProjNamen());
-            quelleEinheit = Liste(quelle, "quelleEinheit", 80, Enum.GetNames(typeof(Einheit)));
+            quelleDatum = Liste(quelle, "quelleDatum", 10, 20, 225, DatumNamen());
+            quelleProj = Liste(quelle, "quelleProj", 10, 50, 225, ProjNamen());
+            quelleEinheit = Liste(quelle, "quelleEinheit", 10, 80, 225, Enum.GetNames(typeof(Einheit)));
             quelle1 = Feld(quelle, "quelle1", 110, false);
             quelle2 = Feld(quelle, "quelle2", 140, false);
             quelle3 = Feld(quelle, "quelle3", 170, false);
@@ -38,9 +38,9 @@ namespace KooFind
             quelleEinheit.SelectedIndex = (int)Einheit.Grad;
 
             GroupBox ziel = Gruppe("Ziel", 265);
-            zielDatum = Liste(ziel, "zielDatum", 20, DatumNamen());
-            zielProj = Liste(ziel, "zielProj", 50, ProjNamen());
-            zielEinheit = Liste(ziel, "zielEinheit", 80, Enum.GetNames(typeof(Einheit)));
+            zielDatum = Liste(ziel, "zielDatum", 10, 20, 225, DatumNamen());
+            zielProj = Liste(ziel, "zielProj", 10, 50, 225, ProjNamen());
+            zielEinheit = Liste(ziel, "zielEinheit", 10, 80, 225, Enum.GetNames(typeof(Einheit)));
             ziel1 = Feld(ziel, "ziel1", 110, true);
             ziel2 = Feld(ziel, "ziel2", 140, true);
             ziel3 = Feld(ziel, "ziel3", 170, true);
@@ -69,12 +69,7 @@ namespace KooFind
             Knopf("Einfügen", 210, 240, new EventHandler(Einfuegen_Click));
 
             Knopf("Suchpunkt", 10, 270, new EventHandler(Suchpunkt_Click));
-            winkel = new ComboBox();
-            winkel.Name = "winkel";
-            winkel.DropDownStyle = ComboBoxStyle.DropDownList;
-            winkel.Items.AddRange(Enum.GetNames(typeof(Winkel)));
-            winkel.Location = new Point(110, 270);
-            winkel.Width = 90;
+            winkel = Liste(this, "winkel", 110, 270, 90, Enum.GetNames(typeof(Winkel)));
             winkel.SelectedIndex = Settings.Winkel;
             winkel.SelectedIndexChanged += delegate
             {
@@ -82,7 +77,6 @@ namespace KooFind
                 Settings.Update();
                 ZeigeRichtung();
             };
-            Controls.Add(winkel);
             richtung = new Label();
             richtung.Name = "richtung";
             richtung.Location = new Point(10, 300);
@@ -234,15 +228,15 @@ namespace KooFind
             return gruppe;
         }
 
-        private ComboBox Liste(GroupBox gruppe, string name, int oben, string[] eintraege)
+        private ComboBox Liste(Control behaelter, string name, int links, int oben, int breite, string[] eintraege)
         {
             ComboBox liste = new ComboBox();
             liste.Name = name;
             liste.DropDownStyle = ComboBoxStyle.DropDownList;
             liste.Items.AddRange(eintraege);
-            liste.Location = new Point(10, oben);
-            liste.Width = 225;
-            gruppe.Controls.Add(liste);
+            liste.Location = new Point(links, oben);
+            liste.Width = breite;
+            behaelter.Controls.Add(liste);
             return liste;
         }
 

@@ -6,9 +6,7 @@ namespace KooFind.Tests
     {
         private static string[] Umrechnen(int datum, Proj proj, Einheit einheit, string a, string b, string h, int zieldat, Proj zielproj, Einheit zieleinheit)
         {
-            Parser p = new Parser();
-            koordinate q = p.KooParse(datum, proj, einheit, a, b, h);
-            return p.ToKooString(new Rechnen().Umrech(q, zieldat, zielproj, false), zieleinheit, 2);
+            return UmrechnenTests.Umrechnen(datum, proj, einheit, new string[] { a, b, h }, zieldat, zielproj, zieleinheit, false);
         }
 
         // The digits are metres in the 100 km square, scaled by how many there are per half.
@@ -53,10 +51,7 @@ namespace KooFind.Tests
         {
             string[] mgrs = Umrechnen(0, Proj.Geodaetisch, Einheit.Grad, b.ToString(Parser.nFEn), l.ToString(Parser.nFEn), "0", 0, Proj.MGRS, Einheit.Meter);
             string[] zurueck = Umrechnen(0, Proj.MGRS, Einheit.Meter, mgrs[0], mgrs[1], mgrs[2], 0, Proj.Geodaetisch, Einheit.Grad);
-            double riwi, entf;
-            Assert.True(new RiwiEntf(0, b * par.nach_rad[0], l * par.nach_rad[0],
-                double.Parse(zurueck[0], Parser.nFEn) * par.nach_rad[0], double.Parse(zurueck[1], Parser.nFEn) * par.nach_rad[0]).Ergebniss(out riwi, out entf));
-            Assert.InRange(entf, 0, 1.5);
+            Assert.InRange(UmrechnenTests.Abstand(b, l, zurueck), 0, 1.5);
         }
     }
 }

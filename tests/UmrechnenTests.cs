@@ -7,7 +7,7 @@ namespace KooFind.Tests
     /// </summary>
     public class UmrechnenTests
     {
-        private static string[] Umrechnen(int datum, Proj proj, Einheit einheit, string[] texte, int zieldat, Proj zielproj, Einheit zieleinheit, bool ueber)
+        internal static string[] Umrechnen(int datum, Proj proj, Einheit einheit, string[] texte, int zieldat, Proj zielproj, Einheit zieleinheit, bool ueber)
         {
             Parser p = new Parser();
             koordinate q = p.KooParse(datum, proj, einheit, texte[0], texte[1], texte[2]);
@@ -32,11 +32,19 @@ namespace KooFind.Tests
         {
             string[] hin = Umrechnen(0, Proj.Geodaetisch, Einheit.Grad, new string[] { b.ToString(Parser.nFEn), l.ToString(Parser.nFEn), "100" }, datum, proj, einheit, false);
             string[] zurueck = Umrechnen(datum, proj, einheit, hin, 0, Proj.Geodaetisch, Einheit.Grad, false);
+            Assert.InRange(Abstand(b, l, zurueck), 0, meter);
+            Assert.Equal(100, double.Parse(zurueck[2], Parser.nFEn), 1);
+        }
+
+        /// <summary>
+        /// Metres on WGS84 from b, l (degrees) to the position printed in degrees.
+        /// </summary>
+        internal static double Abstand(double b, double l, string[] texte)
+        {
             double riwi, entf;
             Assert.True(new RiwiEntf(0, b * par.nach_rad[0], l * par.nach_rad[0],
-                double.Parse(zurueck[0], Parser.nFEn) * par.nach_rad[0], double.Parse(zurueck[1], Parser.nFEn) * par.nach_rad[0]).Ergebniss(out riwi, out entf));
-            Assert.InRange(entf, 0, meter);
-            Assert.Equal(100, double.Parse(zurueck[2], Parser.nFEn), 1);
+                double.Parse(texte[0], Parser.nFEn) * par.nach_rad[0], double.Parse(texte[1], Parser.nFEn) * par.nach_rad[0]).Ergebniss(out riwi, out entf));
+            return entf;
         }
 
         // Datum shift with a fixed and with the automatic DHDN datum, and back to WGS84.
