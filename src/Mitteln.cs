@@ -145,7 +145,7 @@ namespace KooFind
 			
 				double s2dg = 0;
 				double s3dg = 0;
-				erg.maxl = 0;
+				erg.maxl = -1;
 				ArrayList sortList = new ArrayList(erg.Messwerte.Count);
 				for (int i=0; i<erg.Messwerte.Count; i++)
 				{

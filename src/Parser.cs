@@ -57,7 +57,7 @@ namespace KooFind
                 // throw, which lands in the catch and yields NaN and an empty zone.
                 Zone = input.Substring(0, pos - 6).TrimStart('0');
 
-                if (Zone.Length > 1)
+                if (Zone.Length > 1 || (Zone.Length == 1 && Char.IsDigit(Zone[0])))
                 {
                     if (!Char.IsDigit(Zone[0]))
                     {
@@ -765,9 +765,9 @@ namespace KooFind
                     case Einheit.Meter:
                         switch (projektion)
                         {
-                            // Each case overwrites go, so only the result of the last parse in
-                            // that case decides success. An earlier failure shows up only as NaN
-                            // in its field.
+                            // Each case overwrites go, so only the last parse in that case sets
+                            // it. An earlier failure leaves NaN in its field, which the check
+                            // after the switch refuses.
                             case Proj.Geozentrisch:
                                 go = MeterParse(E_B_X, out rein.N_B_H_X);
                                 go = MeterParse(N_L_Y, out rein.E_L_R_Y);
@@ -838,7 +838,7 @@ namespace KooFind
                         break;
                 }
 
-                if (!go) { throw new Exception(); }
+                if (!go || double.IsNaN(rein.E_L_R_Y) || double.IsNaN(rein.N_B_H_X)) { throw new Exception(); }
 
                 return rein;
             }

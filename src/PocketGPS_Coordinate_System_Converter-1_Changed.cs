@@ -271,20 +271,20 @@ namespace KooFind
                         case Proj.GK3Grad:
                             gkr = new GK(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = gkr.vonLatLon(quellell, luw, out luw, false);
+                            BER_OK &= gkr.vonLatLon(quellell, luw, out luw, false);
                             ziel.Projektion = Proj.GK3Grad;
                             break;
                         case Proj.GK6Grad:
                             gkr = new GK(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = gkr.vonLatLon(quellell, luw, out luw, true);
+                            BER_OK &= gkr.vonLatLon(quellell, luw, out luw, true);
                             ziel.Projektion = Proj.GK6Grad;
                             break;
                         case Proj.UTM:
                             utmr = new UTM();
                             utmr.Override = Override;
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = utmr.vonLatLon(quellell, luw, out luw);
+                            BER_OK &= utmr.vonLatLon(quellell, luw, out luw);
                             ziel.Projektion = Proj.UTM;
                             break;
                         // MGRS output is produced as UTM without Override, and the result is
@@ -292,7 +292,7 @@ namespace KooFind
                         case Proj.MGRS:
                             utmr = new UTM();
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = utmr.vonLatLon(quellell, luw, out luw);
+                            BER_OK &= utmr.vonLatLon(quellell, luw, out luw);
                             ziel.Projektion = Proj.MGRS;
                             break;
                         case Proj.Geodaetisch:
@@ -307,31 +307,31 @@ namespace KooFind
                         case Proj.AT_TM:
                             atmr = new AT_TM(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = atmr.vonLatLon(quellell, luw, out luw, false);
+                            BER_OK &= atmr.vonLatLon(quellell, luw, out luw, false);
                             ziel.Projektion = Proj.AT_TM;
                             break;
                         case Proj.BMN:
                             atmr = new AT_TM(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = atmr.vonLatLon(quellell, luw, out luw, true);
+                            BER_OK &= atmr.vonLatLon(quellell, luw, out luw, true);
                             ziel.Projektion = Proj.BMN;
                             break;
                         case Proj.LV03:
                             chr = new CH1903Koo(quellell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = chr.vonLatLon(luw, out luw, false);
+                            BER_OK &= chr.vonLatLon(luw, out luw, false);
                             ziel.Projektion = Proj.LV03;
                             break;
                         case Proj.LV95:
                             chr = new CH1903Koo(quellell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = chr.vonLatLon(luw, out luw, true);
+                            BER_OK &= chr.vonLatLon(luw, out luw, true);
                             ziel.Projektion = Proj.LV95;
                             break;
                         case Proj.Krovak:
                             krr = new Krovak(quellell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK = krr.vonLatLon(luw, out luw);
+                            BER_OK &= krr.vonLatLon(luw, out luw);
                             ziel.Projektion = Proj.Krovak;
                             break;
                     }
@@ -420,6 +420,7 @@ namespace KooFind
                     default:
                         throw new Exception();
                 }
+                if (!BER_OK) { throw new Exception(); }
                 switch (zielproj)
                 {
                     case Proj.GK3Grad:
@@ -470,7 +471,6 @@ namespace KooFind
                     default:
                         throw new Exception();
                 }
-                // Only the result of the last conversion call is tested here.
                 if (!BER_OK) { throw new Exception(); }
                 return luw;
             }

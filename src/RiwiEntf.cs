@@ -47,8 +47,9 @@ namespace KooFind
                 // direction is due east or due west.
                 if (Math.Abs(Lat1) <= T && Math.Abs(Lat2) <= T)
                 {
-                    Entf = Math.Abs(Lon1 - Lon2) * o;
-                    if (Lon1 - Lon2 < 0)
+                    double dL = Math.IEEERemainder(Lon1 - Lon2, 2.0 * Math.PI);
+                    Entf = Math.Abs(dL) * o;
+                    if (dL < 0)
                         Riwi = Math.PI / 2.0;
                     else
                         Riwi = (3.0 * Math.PI) / 2.0;

@@ -93,6 +93,7 @@ namespace KooFind
 
 			if (hMem.ToInt32() == 0)
 			{
+				CloseClipboard();
 				return "";
 			}
 

@@ -260,7 +260,7 @@ namespace KooFind
                 }
 
 
-                if (Lon > (2.0 * Math.PI))
+                if (Lon > Math.PI)
                     Lon -= (2.0 * Math.PI);
                 if (Lon < -Math.PI)
                     Lon += (2.0 * Math.PI);

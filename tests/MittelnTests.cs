@@ -62,11 +62,14 @@ namespace KooFind.Tests
             Assert.Equal(s2d, erg.s2d, 6);
         }
 
-        [Fact]
-        public void BeiHundertWirdDerFernsteVerworfen()
+        // With no outlier (all readings the same) one of them is dropped all the same.
+        [Theory]
+        [InlineData(1000)]
+        [InlineData(0)]
+        public void BeiHundertWirdDerFernsteVerworfen(double ausreisser)
         {
             double[] meter = new double[101];
-            meter[1] = 1000;
+            meter[1] = ausreisser;
             Ergebnisse erg = Reihe(meter);
             Assert.Equal(100, erg.Messwerte.Count);
             foreach (Messwerte m in erg.Messwerte)

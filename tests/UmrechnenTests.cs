@@ -79,6 +79,24 @@ namespace KooFind.Tests
             Assert.Equal(anfang.Length + 9, erg[0].Length);
         }
 
+        // A zone given by one digit alone, as "32" is by two.
+        [Fact]
+        public void UtmZoneMitEinerZiffer()
+        {
+            string[] erg = Umrechnen(0, Proj.UTM, Einheit.Meter, new string[] { "5 500000", "5538631", "0" }, 0, Proj.Geodaetisch, Einheit.Grad, false);
+            Assert.Equal(new string[] { "50.00000267", "-153.00000000", "0.00" }, erg);
+        }
+
+        // A source outside its grid fails before it is projected, so no zone is made from NaN.
+        [Fact]
+        public void QuelleAusserhalbDesGittersGibtKeineZone()
+        {
+            koordinate q = new Parser().KooParse(0, Proj.UTM, Einheit.Meter, "32U 950000", "5538631", "0");
+            koordinate z = new Rechnen().Umrech(q, 0, Proj.GK3Grad, false);
+            Assert.Equal("", z.Zone);
+            Assert.True(double.IsNaN(z.E_L_R_Y));
+        }
+
         // A wrong form, an empty box and a unit that does not fit the projection give NaN.
         [Theory]
         [InlineData(Proj.Geodaetisch, Einheit.Grad, "abc")]
