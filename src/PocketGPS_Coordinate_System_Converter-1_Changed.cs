@@ -210,18 +210,18 @@ namespace KooFind
                         zieldat = 2;
                     }
 
-                    // quellell holds the ellipsoid of the target datum. Further down it drives the
-                    // geocentric-to-lat/lon step and the target projection. zielell holds the
+                    // zielell holds the ellipsoid of the target datum. Further down it drives the
+                    // geocentric-to-lat/lon step and the target projection. quellell holds the
                     // ellipsoid of the source datum and is used to unproject the source.
-                    quellell = 1;
+                    zielell = 1;
                 }
                 else if (zieldat >= par.Datum.Bezeichnung.Length)
                 {
-                    quellell = zieldat - par.Datum.Bezeichnung.Length;
+                    zielell = zieldat - par.Datum.Bezeichnung.Length;
                 }
                 else
                 {
-                    quellell = par.Datum.Ellipsoid[zieldat];
+                    zielell = par.Datum.Ellipsoid[zieldat];
                 }
 
                 // When the source datum is -1 it is chosen by the same latitude bands. The chosen
@@ -239,15 +239,15 @@ namespace KooFind
                         quelle.Datum = 2;
                     }
 
-                    zielell = 1;
+                    quellell = 1;
                 }
                 else if (quelle.Datum >= par.Datum.Bezeichnung.Length)
                 {
-                    zielell = quelle.Datum - par.Datum.Bezeichnung.Length;
+                    quellell = quelle.Datum - par.Datum.Bezeichnung.Length;
                 }
                 else
                 {
-                    zielell = par.Datum.Ellipsoid[quelle.Datum];
+                    quellell = par.Datum.Ellipsoid[quelle.Datum];
                 }
                 #endregion
                 #region Quellkoordinate in Zielkoordinate umrechnen
@@ -255,36 +255,36 @@ namespace KooFind
                 // source ellipsoid.
                 if (quelle.Datum == zieldat)
                 {
-                    luw = Projwechsler(quelle, zielell, zielproj, Override);
+                    luw = Projwechsler(quelle, quellell, zielproj, Override);
                     return new koordinate(quelle.Datum, zielproj, luw.Zone, luw.E_L_R_Y, luw.N_B_H_X, luw.h_Z);
                 }
                 else
                 {
                     // Different datums go through geocentric XYZ: the seven-parameter shift is
                     // applied there, and the result is then projected on the target ellipsoid.
-                    luw = Projwechsler(quelle, zielell, Proj.Geozentrisch, false);
+                    luw = Projwechsler(quelle, quellell, Proj.Geozentrisch, false);
                     luw = siebenParaTrans(quelle.Datum, zieldat, luw);
                     ziel = new koordinate(zieldat, Proj.Geozentrisch, "", 0, 0, 0);
-                    gzr = new geoZent(quellell);
+                    gzr = new geoZent(zielell);
                     switch (zielproj)
                     {
                         case Proj.GK3Grad:
                             gkr = new GK(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= gkr.vonLatLon(quellell, luw, out luw, false);
+                            BER_OK &= gkr.vonLatLon(zielell, luw, out luw, false);
                             ziel.Projektion = Proj.GK3Grad;
                             break;
                         case Proj.GK6Grad:
                             gkr = new GK(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= gkr.vonLatLon(quellell, luw, out luw, true);
+                            BER_OK &= gkr.vonLatLon(zielell, luw, out luw, true);
                             ziel.Projektion = Proj.GK6Grad;
                             break;
                         case Proj.UTM:
                             utmr = new UTM();
                             utmr.Override = Override;
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= utmr.vonLatLon(quellell, luw, out luw);
+                            BER_OK &= utmr.vonLatLon(zielell, luw, out luw);
                             ziel.Projektion = Proj.UTM;
                             break;
                         // MGRS output is produced as UTM without Override, and the result is
@@ -292,7 +292,7 @@ namespace KooFind
                         case Proj.MGRS:
                             utmr = new UTM();
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= utmr.vonLatLon(quellell, luw, out luw);
+                            BER_OK &= utmr.vonLatLon(zielell, luw, out luw);
                             ziel.Projektion = Proj.MGRS;
                             break;
                         case Proj.Geodaetisch:
@@ -307,29 +307,29 @@ namespace KooFind
                         case Proj.AT_TM:
                             atmr = new AT_TM(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= atmr.vonLatLon(quellell, luw, out luw, false);
+                            BER_OK &= atmr.vonLatLon(zielell, luw, out luw, false);
                             ziel.Projektion = Proj.AT_TM;
                             break;
                         case Proj.BMN:
                             atmr = new AT_TM(Override);
                             BER_OK = gzr.nachLatLon(luw, out luw);
-                            BER_OK &= atmr.vonLatLon(quellell, luw, out luw, true);
+                            BER_OK &= atmr.vonLatLon(zielell, luw, out luw, true);
                             ziel.Projektion = Proj.BMN;
                             break;
                         case Proj.LV03:
-                            chr = new CH1903Koo(quellell);
+                            chr = new CH1903Koo(zielell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
                             BER_OK &= chr.vonLatLon(luw, out luw, false);
                             ziel.Projektion = Proj.LV03;
                             break;
                         case Proj.LV95:
-                            chr = new CH1903Koo(quellell);
+                            chr = new CH1903Koo(zielell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
                             BER_OK &= chr.vonLatLon(luw, out luw, true);
                             ziel.Projektion = Proj.LV95;
                             break;
                         case Proj.Krovak:
-                            krr = new Krovak(quellell);
+                            krr = new Krovak(zielell);
                             BER_OK = gzr.nachLatLon(luw, out luw);
                             BER_OK &= krr.vonLatLon(luw, out luw);
                             ziel.Projektion = Proj.Krovak;
