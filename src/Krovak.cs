@@ -37,8 +37,8 @@ namespace KooFind
 				B = Math.Sqrt(1 + (e2)/(1 - e2)*Math.Pow(Math.Cos(phic),4));
 				A = par.Ellipsoid.a[ellipsoid]*Math.Sqrt(1-e2)/(1-e2*Math.Pow(sinphic,2));
 				gamma0 = Math.Asin(sinphic/B);
-				double tmp = e*sinphic;
-				t0 = Math.Tan(pi4 + gamma0/2)*(Math.Pow((1 + tmp)/(1 - tmp),e*B/2)/Math.Pow(Math.Tan(pi4+phic/2),B));
+				double es = e*sinphic;
+				t0 = Math.Tan(pi4 + gamma0/2)*(Math.Pow((1 + es)/(1 - es),e*B/2)/Math.Pow(Math.Tan(pi4+phic/2),B));
 				n = Math.Sin(phi1);
 				// r0 is the radius of the standard parallel phi1 on the cone, scaled by kc.
 				r0 = kc*A/Math.Tan(phi1);
@@ -65,8 +65,8 @@ namespace KooFind
 				if (LatLon.E_L_R_Y<-Math.PI || LatLon.E_L_R_Y>2.0*Math.PI) throw new Exception();
 				if (LatLon.E_L_R_Y>Math.PI) LatLon.E_L_R_Y -= 2.0*Math.PI;
 
-				double tmp = e*Math.Sin(LatLon.N_B_H_X);
-				double U =2*(Math.Atan(t0*Math.Pow(Math.Tan(LatLon.N_B_H_X/2 + pi4),B)/Math.Pow((1 + tmp)/(1 - tmp),e*B/2))- pi4);
+				double es = e*Math.Sin(LatLon.N_B_H_X);
+				double U =2*(Math.Atan(t0*Math.Pow(Math.Tan(LatLon.N_B_H_X/2 + pi4),B)/Math.Pow((1 + es)/(1 - es),e*B/2))- pi4);
 				
 				// Positive west of lamc, so E_L_R_Y grows westward.
 				double deltaV = B*(lamc-LatLon.E_L_R_Y);
@@ -113,9 +113,9 @@ namespace KooFind
 				double LatV = 0.0;
 
 				double Br = 1/B;
-				double badTmp1 = Math.Pow(t0,-Br);
-				double badTmp2 = Math.Pow(Math.Tan(V/2 + pi4),Br);
-				double badTmp3 = e/2;
+				double t0Pow = Math.Pow(t0,-Br);
+				double tanVPow = Math.Pow(Math.Tan(V/2 + pi4),Br);
+				double halfE = e/2;
 				int iter = 0;
 				// Iterates from the spherical latitude V until the change is below 1e-15 or 30
 				// passes are done.
@@ -123,9 +123,9 @@ namespace KooFind
 				{
 					iter++;
 					LatV = LatLon.N_B_H_X;
-					double LatEllps = e*Math.Sin(LatV);
-					LatLon.N_B_H_X = 2*(Math.Atan(badTmp1*badTmp2* 
-						Math.Pow((1 + LatEllps)/(1 - LatEllps),badTmp3))- pi4);
+					double es = e*Math.Sin(LatV);
+					LatLon.N_B_H_X = 2*(Math.Atan(t0Pow*tanVPow* 
+						Math.Pow((1 + es)/(1 - es),halfE))- pi4);
 				} while(Math.Abs(LatV-LatLon.N_B_H_X) > 1e-15 && iter<30);
 
 				// Reverses the westward sign of deltaV and the B scaling.

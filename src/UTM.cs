@@ -163,7 +163,7 @@ namespace KooFind
                     eastnort.Zone = Zone.ToString("d2") + ZString;
                     if (!MercGrid.vonLatLon(LatLon.N_B_H_X, LatLon.E_L_R_Y, out eastnort.E_L_R_Y, out eastnort.N_B_H_X))
                         throw new Exception();
-                    string Source;
+                    string Square;
                     try
                     {
                         int Col, Row;
@@ -193,8 +193,8 @@ namespace KooFind
                         else
                             Row = (int)(Calc_North / 100000.0) % 20 + 6;
                         Row = (Row - 1) % 20;
-                        Source = alphabet.Substring(Col, 1) + alphabet.Substring(Row, 1);
-                        eastnort.Zone += (" " + Source);
+                        Square = alphabet.Substring(Col, 1) + alphabet.Substring(Row, 1);
+                        eastnort.Zone += (" " + Square);
                     }
                     catch
                     {
