@@ -32,12 +32,12 @@ namespace KooFind
                     Lon2 -= 2.0 * Math.PI;
 
                 double f = par.Ellipsoid.f[Ellipsoid];
-                double o = par.Ellipsoid.a[Ellipsoid];
-                double T = 1E-10;
+                double a = par.Ellipsoid.a[Ellipsoid];
+                double tol = 1E-10;
                 
                 // Points that coincide within 1e-10 rad return zero distance and direction without
                 // iterating.
-                if (Math.Abs(Lon1 - Lon2) <= T && Math.Abs(Lat1 - Lat2) <= T)
+                if (Math.Abs(Lon1 - Lon2) <= tol && Math.Abs(Lat1 - Lat2) <= tol)
                 {
                     Entf = 0.0;
                     Riwi = 0.0;
@@ -45,10 +45,10 @@ namespace KooFind
                 }
                 // Along the equator the distance is the arc of the equatorial radius, and the
                 // direction is due east or due west.
-                if (Math.Abs(Lat1) <= T && Math.Abs(Lat2) <= T)
+                if (Math.Abs(Lat1) <= tol && Math.Abs(Lat2) <= tol)
                 {
                     double dL = Math.IEEERemainder(Lon1 - Lon2, 2.0 * Math.PI);
-                    Entf = Math.Abs(dL) * o;
+                    Entf = Math.Abs(dL) * a;
                     if (dL < 0)
                         Riwi = Math.PI / 2.0;
                     else
@@ -57,53 +57,52 @@ namespace KooFind
                 }
                 // At most 100 passes; the loop stops once the longitude on the auxiliary sphere
                 // changes by no more than 5e-14.
-                int I = 100;
-                double W = 5.0E-14;
-                double n = 1.0 - f;
+                int maxIter = 100;
+                double eps = 5.0E-14;
+                double oneMinusF = 1.0 - f;
                 // Reduced-latitude tangents (1 - f)·tanφ; a latitude of exactly ±90° makes the
                 // cosine zero.
-                double m = n * Math.Sin(Lat1) / Math.Cos(Lat1);
-                double l = n * Math.Sin(Lat2) / Math.Cos(Lat2);
-                double k = 1.0 / Math.Sqrt(m * m + 1);
-                double j = 1.0 / Math.Sqrt(l * l + 1);
-                double E = k * m;
-                double D = k * j;
-                double B = D * l;
-                double P = B * m;
-                double K = Lon2 - Lon1;
-                for (int N = 0; N < I; N++)
+                double tu1 = oneMinusF * Math.Sin(Lat1) / Math.Cos(Lat1);
+                double tu2 = oneMinusF * Math.Sin(Lat2) / Math.Cos(Lat2);
+                double cu1 = 1.0 / Math.Sqrt(tu1 * tu1 + 1);
+                double cu2 = 1.0 / Math.Sqrt(tu2 * tu2 + 1);
+                double su1 = cu1 * tu1;
+                double s = cu1 * cu2;
+                double cu1su2 = s * tu2;
+                double su1su2 = cu1su2 * tu1;
+                double x = Lon2 - Lon1;
+                for (int iter = 0; iter < maxIter; iter++)
                 {
-                    double J = Math.Sin(K);
-                    double G = Math.Cos(K);
-                    m = j * J;
-                    l = B - E * j * G;
-                    double d = Math.Sqrt(Math.Pow(m, 2.0) + Math.Pow(l, 2.0));
-                    double O = D * G + P;
-                    double M = Math.Atan2(d, O);
-                    double C = D * J / d;
-                    double R = 1.0 - C * C;
-                    double Q = P + P;
-                    // When R is zero the Q term is left as 2P, so the division is never made.
-                    if (R > 0)
-                        Q = -Q / R + O;
-                    double S = Q * Q * 2.0 - 1.0;
-                    double H = ((-3.0 * R + 4.0) * f + 4.0) * R * f / 16.0;
-                    double L = K;
-                    K = ((S * O * H + Q) * d * H + M) * C;
-                    K = (1.0 - H) * K * f + Lon2 - Lon1;
-                    if (Math.Abs(L - K) <= W)
+                    double sx = Math.Sin(x);
+                    double cx = Math.Cos(x);
+                    tu1 = cu2 * sx;
+                    tu2 = cu1su2 - su1 * cu2 * cx;
+                    double sy = Math.Sqrt(Math.Pow(tu1, 2.0) + Math.Pow(tu2, 2.0));
+                    double cy = s * cx + su1su2;
+                    double y = Math.Atan2(sy, cy);
+                    double sa = s * sx / sy;
+                    double c2a = 1.0 - sa * sa;
+                    double cz = su1su2 + su1su2;
+                    // When c2a is zero cz is left as 2·su1su2, so the division is never made.
+                    if (c2a > 0)
+                        cz = -cz / c2a + cy;
+                    double e = cz * cz * 2.0 - 1.0;
+                    double c = ((-3.0 * c2a + 4.0) * f + 4.0) * c2a * f / 16.0;
+                    double d = x;
+                    x = ((e * cy * c + cz) * sy * c + y) * sa;
+                    x = (1.0 - c) * x * f + Lon2 - Lon1;
+                    if (Math.Abs(d - x) <= eps)
                     {
-                        P = Math.Atan2(m, l);
-                        K = Math.Sqrt((1.0 / (n * n) - 1.0) * R + 1.0) + 1.0;
-                        K = (K - 2.0) / K;
-                        H = 1.0 - K;
-                        H = (K * K / 4.0 + 1.0) / H;
-                        L = (0.375 * K * K - 1.0) * K;
-                        K = S * O;
-                        D = 1.0 - 2.0 * S;
-                        D = ((((d * d * 4.0 - 3.0) * D * Q * L / 6.0 - K) * L / 4.0 + Q) * d * L + M) * H * n * o;
-                        Entf = D;
-                        Riwi = P;
+                        Riwi = Math.Atan2(tu1, tu2);
+                        x = Math.Sqrt((1.0 / (oneMinusF * oneMinusF) - 1.0) * c2a + 1.0) + 1.0;
+                        x = (x - 2.0) / x;
+                        c = 1.0 - x;
+                        c = (x * x / 4.0 + 1.0) / c;
+                        d = (0.375 * x * x - 1.0) * x;
+                        x = e * cy;
+                        s = 1.0 - 2.0 * e;
+                        s = ((((sy * sy * 4.0 - 3.0) * s * cz * d / 6.0 - x) * d / 4.0 + cz) * sy * d + y) * c * oneMinusF * a;
+                        Entf = s;
                         // Direction is normalised to 0..2π, measured from north through east.
                         if (Riwi < 0)
                             Riwi += 2.0 * Math.PI;
