@@ -615,8 +615,8 @@ namespace KooFind
 
 
             Zone = "";
-            Zone += quads.Substring((int)(deg_l / 15), 1);
-            Zone += quads.Substring((int)(deg_b / 15), 1);
+            Zone += quads.Substring(deg_l / 15, 1);
+            Zone += quads.Substring(deg_b / 15, 1);
             deg_l %= 15;
             deg_b %= 15;
             Zone += quads.Substring(deg_l, 1);

@@ -39,25 +39,25 @@ namespace KooFind
                 XmlNodeList keyValuePairs = root.ChildNodes.Item(0).ChildNodes;
                 m_settings = new NameValueCollection();
                 m_settings.Add("ComPort",
-                ((XmlAttribute)(keyValuePairs.Item(0).Attributes["value"])).Value);
+                keyValuePairs.Item(0).Attributes["value"].Value);
                 m_settings.Add("Baudrate",
-                ((XmlAttribute)(keyValuePairs.Item(1).Attributes["value"])).Value);
+                keyValuePairs.Item(1).Attributes["value"].Value);
                 m_settings.Add("Geoid",
-                ((XmlAttribute)(keyValuePairs.Item(2).Attributes["value"])).Value);
+                keyValuePairs.Item(2).Attributes["value"].Value);
                 m_settings.Add("Winkel",
-                ((XmlAttribute)(keyValuePairs.Item(3).Attributes["value"])).Value);
+                keyValuePairs.Item(3).Attributes["value"].Value);
                 m_settings.Add("KursText",
-                ((XmlAttribute)(keyValuePairs.Item(4).Attributes["value"])).Value);
+                keyValuePairs.Item(4).Attributes["value"].Value);
                 m_settings.Add("Datum",
-                ((XmlAttribute)(keyValuePairs.Item(5).Attributes["value"])).Value);
+                keyValuePairs.Item(5).Attributes["value"].Value);
                 m_settings.Add("Projektion",
-                ((XmlAttribute)(keyValuePairs.Item(6).Attributes["value"])).Value);
+                keyValuePairs.Item(6).Attributes["value"].Value);
                 m_settings.Add("Intervall",
-                ((XmlAttribute)(keyValuePairs.Item(7).Attributes["value"])).Value);
+                keyValuePairs.Item(7).Attributes["value"].Value);
                 m_settings.Add("SuchB",
-                ((XmlAttribute)(keyValuePairs.Item(8).Attributes["value"])).Value);
+                keyValuePairs.Item(8).Attributes["value"].Value);
                 m_settings.Add("SuchL",
-                ((XmlAttribute)(keyValuePairs.Item(9).Attributes["value"])).Value);
+                keyValuePairs.Item(9).Attributes["value"].Value);
             }
             catch
             {

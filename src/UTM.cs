@@ -181,7 +181,7 @@ namespace KooFind
                                 Col = (int)(Calc_East / 100000.0) + 8;
                                 break;
                             default:
-                                Col = (int)(Calc_East / 100000) + 16;
+                                Col = Calc_East / 100000 + 16;
                                 break;
                         }
                         Col = (Col - 1) % 24;
