@@ -88,7 +88,6 @@ namespace KooFind
 				// S is the sine of the latitude in the oblique system. The northing below uses
 				// R·atanh(S).
 				double S = cosBaseBreiteSph*Math.Sin(LatSph)-sinBaseBreiteSph*Math.Cos(LatSph)*cosLonSph;
-				Math.Asin(S);
 
 				// False origin is 600000 E and 200000 N. LV95 adds 2,000,000 and 1,000,000, giving
 				// 2,600,000 and 1,200,000.

@@ -232,15 +232,13 @@ namespace KooFind {
 		// Funktion zum runden auf die nächsten Ganzzahl
 		public static int Round(double input)
 		{
-			int returnVal = (int)Math.Floor(input + 0.5);
-			return returnVal;
+			return (int)Math.Floor(input + 0.5);
 		}
 		// Funktion zum runden auf x Nachkommastellen
 		public static double Round(double input, int NachKomma)
 		{
-			double returnVal = Math.Floor(input * Math.Pow(10, NachKomma) + 0.5) / Math.Pow(10, NachKomma);
 			// rundet auf x Stellen nach Komma
-			return returnVal;
+			return Math.Floor(input * Math.Pow(10, NachKomma) + 0.5) / Math.Pow(10, NachKomma);
 		}
 		// umrechnungsfaktoren nach Bogenmaß
 		// array [0] ist für Grad, [1] für Gon, [2] für Strich (6400) und [3] für Bogenmaß

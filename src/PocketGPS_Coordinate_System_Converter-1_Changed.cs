@@ -26,10 +26,7 @@ namespace KooFind
         /// </summary>
         public static implicit operator double[] (koordinate obj)
         {
-
-            double[] erg = { obj.N_B_H_X, obj.E_L_R_Y, obj.Hoehe_Z };
-
-            return erg;
+            return new double[] { obj.N_B_H_X, obj.E_L_R_Y, obj.Hoehe_Z };
         }
         /// <summary>
         /// Hidden so that every instance has its datum, projection and zone set explicitly.
@@ -347,8 +344,7 @@ namespace KooFind
             catch
             {
                 // Every failure returns datum 0, Proj.keine and NaN values instead of throwing.
-                koordinate obj0 = new koordinate(0, Proj.keine, "", double.NaN, double.NaN, double.NaN);
-                return obj0;
+                return new koordinate(0, Proj.keine, "", double.NaN, double.NaN, double.NaN);
             }
         }
 

@@ -83,7 +83,6 @@ namespace KooFind
                         defaults.Set(m_settings.GetKey(i), m_settings.Get(i));
                     }
                 }
-                m_settings = new NameValueCollection();
                 m_settings = defaults;
                 // Writing back here means a damaged or missing file is replaced by a complete one
                 // on the next start.

@@ -96,8 +96,8 @@ namespace KooFind
                 if (Math.Abs(dlam) < 2.0E-10)
                     dlam = 0.0;
 
-                double s, c, c2, c3, c4, c5, c6, c7, tn, t2, t3, t4, t5, t6, t7, tmd, tmdo, Nu, C, A, M, A2, A3, A4, A5, A6;
-                double nu2, nu3, nu4, nu5, nu6, nu7, nu8, nu9;
+                double s, c, c2, c3, c4, c5, c6, c7, tn, t2, t3, t4, t5, t6, tmd, tmdo, Nu, A, A2, A3, A4, A5, A6;
+                double nu2, nu3, nu4, nu5;
                 double A7, A8, A9;
                 double Easting, Northing;
 
@@ -119,7 +119,6 @@ namespace KooFind
                 t4 = t3 * tn;
                 t5 = t4 * tn;
                 t6 = t5 * tn;
-                t7 = t6 * tn;
 
                 // nu2 is the second eccentricity squared times cos²; the higher powers feed the
                 // ellipsoid correction terms of the series.
@@ -127,10 +126,6 @@ namespace KooFind
                 nu3 = nu2 * nu2;
                 nu4 = nu3 * nu2;
                 nu5 = nu4 * nu2;
-                nu6 = nu5 * nu2;
-                nu7 = nu6 * nu2;
-                nu8 = nu7 * nu2;
-                nu9 = nu8 * nu2;
 
                 Nu = SPHSN(Lat);
                 tmd = SPHTMD(Lat);
@@ -177,10 +172,10 @@ namespace KooFind
             {
                 Lat = 0.0;
                 Lon = 0.0;
-                double c, c2, c3, c4, c5, c6, c7, fphi, tn, t2, t3, t4, t5, t6, t7, nn, tmd, sr;
-                double Easting, Northing;
+                double c, fphi, tn, t2, t3, t4, nn, tmd, sr;
+                double Easting;
                 int i;
-                double nu2, nu3, nu4, nu5, nu6, nu7, nu8, nu9;
+                double nu2, nu3, nu4, nu5;
 
                 double tmd_Origin = SPHTMD(transMerc_Origin_Lat);
 
@@ -201,7 +196,6 @@ namespace KooFind
 
                 sr = SPHSR(fphi);
                 nn = SPHSN(fphi);
-                double s = Math.Sin(fphi);
                 c = Math.Cos(fphi);
                 tn = Math.Tan(fphi);
                 t2 = tn * tn;
@@ -211,10 +205,6 @@ namespace KooFind
                 nu3 = nu2 * nu2;
                 nu4 = nu3 * nu2;
                 nu5 = nu4 * nu2;
-                nu6 = nu5 * nu2;
-                nu7 = nu6 * nu2;
-                nu8 = nu7 * nu2;
-                nu9 = nu8 * nu2;
                 Easting = East - transMerc_False_Easting;
 
                 // Snaps sub-millimetre offsets to zero so points on the central meridian return
@@ -298,13 +288,12 @@ namespace KooFind
         {
             try
             {
-                double tmd =
+                return
                     (transMerc_ap * Latitude) -
                     (transMerc_bp * Math.Sin(2.0 * Latitude)) +
                     (transMerc_cp * Math.Sin(4.0 * Latitude)) -
                     (transMerc_dp * Math.Sin(6.0 * Latitude)) +
                     (transMerc_ep * Math.Sin(8.0 * Latitude));
-                return tmd;
             }
             catch
             {
@@ -321,8 +310,7 @@ namespace KooFind
             try
             {
                 double sin2 = Math.Pow(Math.Sin(Latitude), 2);
-                double sn = transMerc_a / Math.Sqrt(1 - transMerc_e2 * sin2);
-                return sn;
+                return transMerc_a / Math.Sqrt(1 - transMerc_e2 * sin2);
             }
             catch
             {
